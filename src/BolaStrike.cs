@@ -1,0 +1,176 @@
+using EntityStates;
+using EntityStates.Captain.Weapon;
+using R2API;
+using RoR2;
+using RoR2.Projectile;
+using RoR2.Skills;
+using UnityEngine;
+
+namespace Rengar
+{
+    /// <summary>
+    /// Basic bola throw. It adds one ferocity, and if the bar was already at 3 on entry it swaps
+    /// the secondary and utility slots to their empowered versions when it ends.
+    /// </summary>
+    internal class BolaStrike : BaseSkillState
+    {
+        public float duration;
+        public float baseDuration = 0.3f;
+
+        public static GenericSkill secondarySkillSlot;
+
+        public static GenericSkill utilitySkillSlot;
+
+        public static SkillDef secondaryDef;
+        public static SkillDef utilityDef;
+
+        public float ferocityBarValue;
+
+        public override void OnEnter()
+        {
+            base.OnEnter();
+
+            // Read before AddFerocity, so this holds the value from before this cast. A third cast
+            // reads 2 and does not empower; the fourth reads 3.
+            ferocityBarValue = GetComponent<FerocityController>().ferocityBarValue;
+
+
+            GetComponent<FerocityController>().AddFerocity();
+
+            // duration is still zero here, so this aim window is 2 seconds.
+            base.StartAimMode(duration + 2f, false);
+            duration = baseDuration / this.attackSpeedStat;
+
+            base.AddRecoil(-1f * FireTazer.recoilAmplitude, -1.5f * FireTazer.recoilAmplitude, -0.25f * FireTazer.recoilAmplitude, 0.25f * FireTazer.recoilAmplitude);
+            base.characterBody.AddSpreadBloom(FireTazer.bloom);
+
+            PlayAnimation("Gesture, Override", "Spell3", "Skill3.playbackRate", duration);
+
+            AkSoundEngine.PostEvent(Rengar.skill3_cast, characterBody.gameObject);
+
+            Ray aimRay = base.GetAimRay();
+            base.StartAimMode(aimRay, 2f, false);
+
+            // Only the authority fires the projectile, so it is not spawned twice in multiplayer.
+            // Sound and effect play on every client.
+            if (base.isAuthority)
+            {
+                var bullet = new FireProjectileInfo
+                {
+                    projectilePrefab = Rengar.bolaProjectile,
+                    position = aimRay.origin,
+                    rotation = Util.QuaternionSafeLookRotation(aimRay.direction),
+                    owner = gameObject,
+                    damage = damageStat *3f,
+                    force = 40f,
+                    crit = Util.CheckRoll(critStat, characterBody.master),
+                    damageTypeOverride = DamageType.SlowOnHit
+                };
+                ProjectileManager.instance.FireProjectile(bullet);
+            }
+
+            EffectManager.SimpleEffect(VFX.slingNetCast, aimRay.origin, Util.QuaternionSafeLookRotation(aimRay.direction), true);
+
+            // Builds new SkillDefs and registers text on every cast, overwriting the shared static
+            // definitions.
+            skillDef();
+        }
+
+        private void skillDef()
+        {
+            LanguageAPI.Add("RENGAR_SAVAGERY_NAME", "Savagery Empowered");
+            LanguageAPI.Add("RENGAR_SAVAGERY_DESCRIPTION", "Rengar brutally stabs his target for bonus damage. Ferocity effect: deals increased damage and grants Attack Speed.");
+
+            secondaryDef = ScriptableObject.CreateInstance<SkillDef>();
+            secondaryDef.activationState = new SerializableEntityStateType(typeof(SavageryEmp));
+            secondaryDef.activationStateMachineName = "Body";
+            secondaryDef.baseMaxStock = 1;
+            secondaryDef.baseRechargeInterval = 8f;
+            secondaryDef.beginSkillCooldownOnSkillEnd = true;
+            secondaryDef.canceledFromSprinting = false;
+            secondaryDef.fullRestockOnAssign = false;
+            secondaryDef.interruptPriority = InterruptPriority.Any;
+            secondaryDef.isCombatSkill = true;
+            secondaryDef.mustKeyPress = true;
+            secondaryDef.canceledFromSprinting = true;
+            secondaryDef.rechargeStock = 1;
+            secondaryDef.requiredStock = 0;
+            secondaryDef.stockToConsume = 0;
+
+            secondaryDef.icon = Rengar.MainAssetBundle.LoadAsset<Sprite>("skill1emp");
+            secondaryDef.skillDescriptionToken = "RENGAR_SAVAGERY_DESCRIPTION";
+            secondaryDef.skillName = "RENGAR_SAVAGERY_NAME";
+            secondaryDef.skillNameToken = "RENGAR_SAVAGERY_NAME";
+
+
+            LanguageAPI.Add("RENGAR_BOLASTRIKE_NAME", "Bola Strike Empowered");
+            LanguageAPI.Add("RENGAR_BOLASTRIKE_DESCRIPTION", "Rengar throws a bola, slowing the first target hit for a short duration. Ferocity effect: roots the target.");
+
+            utilityDef = ScriptableObject.CreateInstance<SkillDef>();
+            utilityDef.activationState = new SerializableEntityStateType(typeof(BolaStrikeEmp));
+            utilityDef.activationStateMachineName = "Slide";
+            utilityDef.baseMaxStock = 1;
+            utilityDef.baseRechargeInterval = 4f;
+            utilityDef.beginSkillCooldownOnSkillEnd = true;
+            utilityDef.canceledFromSprinting = false;
+            utilityDef.fullRestockOnAssign = false;
+            utilityDef.interruptPriority = InterruptPriority.Any;
+            utilityDef.isCombatSkill = true;
+            utilityDef.mustKeyPress = true;
+            utilityDef.canceledFromSprinting = true;
+            utilityDef.rechargeStock = 1;
+            utilityDef.requiredStock = 0;
+            utilityDef.stockToConsume = 0;
+
+            utilityDef.icon = Rengar.MainAssetBundle.LoadAsset<Sprite>("skill3emp");
+            utilityDef.skillDescriptionToken = "RENGAR_BOLASTRIKE_DESCRIPTION";
+            utilityDef.skillName = "RENGAR_BOLASTRIKE_NAME";
+            utilityDef.skillNameToken = "RENGAR_BOLASTRIKE_NAME";
+
+        }
+        public override void OnExit()
+        {
+            base.OnExit();
+
+            // Exact float comparison. Once the bar passes 3 without reset, this no longer matches,
+            // so empowerment happens only when the value is exactly 3.
+            if (ferocityBarValue == 3f)
+            {
+                AkSoundEngine.PostEvent(Rengar.barfull, characterBody.gameObject);
+
+                secondarySkillSlot = skillLocator ? skillLocator.secondary : null;
+                if ((bool)secondarySkillSlot)
+                {
+                    secondarySkillSlot.SetSkillOverride(this, secondaryDef, GenericSkill.SkillOverridePriority.Contextual);
+                }
+
+                utilitySkillSlot = skillLocator ? skillLocator.utility : null;
+                if ((bool)utilitySkillSlot)
+                {
+                    utilitySkillSlot.SetSkillOverride(this, utilityDef, GenericSkill.SkillOverridePriority.Contextual);
+                }
+            }
+
+
+        }
+        public override void FixedUpdate()
+        {
+            base.FixedUpdate();
+            // Re-reading here replaces the value captured on entry with the one after AddFerocity,
+            // so by OnExit it is usually one higher. A bar at 2 on entry becomes 3 and empowers at
+            // exit.
+            ferocityBarValue = GetComponent<FerocityController>().ferocityBarValue;
+            if (base.fixedAge >= this.duration && base.isAuthority)
+            {
+                this.outer.SetNextStateToMain();
+                return;
+            }
+        }
+
+
+        public override InterruptPriority GetMinimumInterruptPriority()
+        {
+            return InterruptPriority.Any;
+        }
+    }
+}
