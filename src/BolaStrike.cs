@@ -78,7 +78,7 @@ namespace Rengar
 
         private void skillDef()
         {
-            LanguageAPI.Add("RENGAR_SAVAGERY_NAME", "Savagery Empowered");
+            LanguageAPI.Add("RENGAR_SAVAGERY_EMP_NAME", "Savagery Empowered");
             LanguageAPI.Add("RENGAR_SAVAGERY_DESCRIPTION", "Rengar brutally stabs his target for bonus damage. Ferocity effect: deals increased damage and grants Attack Speed.");
 
             secondaryDef = ScriptableObject.CreateInstance<SkillDef>();
@@ -100,10 +100,10 @@ namespace Rengar
             secondaryDef.icon = Rengar.MainAssetBundle.LoadAsset<Sprite>("skill1emp");
             secondaryDef.skillDescriptionToken = "RENGAR_SAVAGERY_DESCRIPTION";
             secondaryDef.skillName = "RENGAR_SAVAGERY_NAME";
-            secondaryDef.skillNameToken = "RENGAR_SAVAGERY_NAME";
+            secondaryDef.skillNameToken = "RENGAR_SAVAGERY_EMP_NAME";
 
 
-            LanguageAPI.Add("RENGAR_BOLASTRIKE_NAME", "Bola Strike Empowered");
+            LanguageAPI.Add("RENGAR_BOLASTRIKE_EMP_NAME", "Bola Strike Empowered");
             LanguageAPI.Add("RENGAR_BOLASTRIKE_DESCRIPTION", "Rengar throws a bola, slowing the first target hit for a short duration. Ferocity effect: roots the target.");
 
             utilityDef = ScriptableObject.CreateInstance<SkillDef>();
@@ -125,7 +125,7 @@ namespace Rengar
             utilityDef.icon = Rengar.MainAssetBundle.LoadAsset<Sprite>("skill3emp");
             utilityDef.skillDescriptionToken = "RENGAR_BOLASTRIKE_DESCRIPTION";
             utilityDef.skillName = "RENGAR_BOLASTRIKE_NAME";
-            utilityDef.skillNameToken = "RENGAR_BOLASTRIKE_NAME";
+            utilityDef.skillNameToken = "RENGAR_BOLASTRIKE_EMP_NAME";
 
         }
         public override void OnExit()
@@ -141,13 +141,13 @@ namespace Rengar
                 secondarySkillSlot = skillLocator ? skillLocator.secondary : null;
                 if ((bool)secondarySkillSlot)
                 {
-                    secondarySkillSlot.SetSkillOverride(this, secondaryDef, GenericSkill.SkillOverridePriority.Contextual);
+                    secondarySkillSlot.SetSkillOverride(this, secondaryDef, GenericSkill.SkillOverridePriority.Replacement);
                 }
 
                 utilitySkillSlot = skillLocator ? skillLocator.utility : null;
                 if ((bool)utilitySkillSlot)
                 {
-                    utilitySkillSlot.SetSkillOverride(this, utilityDef, GenericSkill.SkillOverridePriority.Contextual);
+                    utilitySkillSlot.SetSkillOverride(this, utilityDef, GenericSkill.SkillOverridePriority.Replacement);
                 }
             }
 

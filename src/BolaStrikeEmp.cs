@@ -88,13 +88,13 @@ namespace Rengar
             BolaStrike.secondarySkillSlot = skillLocator ? skillLocator.secondary : null;
             if ((bool)BolaStrike.secondarySkillSlot)
             {
-                BolaStrike.secondarySkillSlot.SetSkillOverride(this, Rengar.savageryDef, GenericSkill.SkillOverridePriority.Contextual);
+                BolaStrike.secondarySkillSlot.SetSkillOverride(this, Rengar.savageryDef, GenericSkill.SkillOverridePriority.Replacement);
             }
 
             BolaStrike.utilitySkillSlot = skillLocator ? skillLocator.utility : null;
             if ((bool)BolaStrike.utilitySkillSlot)
             {
-                BolaStrike.utilitySkillSlot.SetSkillOverride(this, Rengar.bolaDef, GenericSkill.SkillOverridePriority.Contextual);
+                BolaStrike.utilitySkillSlot.SetSkillOverride(this, Rengar.bolaDef, GenericSkill.SkillOverridePriority.Replacement);
             }
 
 

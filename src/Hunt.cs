@@ -62,8 +62,11 @@ namespace Rengar
                 temporaryOverlay.AddToCharacerModel(modelTransform.GetComponent<CharacterModel>());
             }
 
-            // trackingTarget is only set by SearchForTarget, which OnEnter never calls, so this
-            // block is skipped on entry.
+            // Search radius grows with move speed, e.g. move speed 7 and huntLeapDistance 2 give a
+            // radius of 14.
+            sphereSize = moveSpeedStat * Rengar.huntLeapDistance;
+            SearchForTarget();
+
             if (trackingTarget)
             {
                 if (!trackingIndicatorTransform)
@@ -76,10 +79,6 @@ namespace Rengar
             
             ultCastID = AkSoundEngine.PostEvent(Rengar.ult_cast, characterBody.gameObject);
             immersionID = AkSoundEngine.PostEvent(Rengar.ult_stealth, characterBody.gameObject);
-
-            // Search radius grows with move speed, e.g. move speed 7 and huntLeapDistance 2 give a
-            // radius of 14.
-            sphereSize = moveSpeedStat * Rengar.huntLeapDistance;
 
             // Buffs are added only on the server; clients see them through networked body state.
             if (NetworkServer.active)
@@ -144,6 +143,7 @@ namespace Rengar
             // Cloak, haste and the looping sounds are removed here so they do not outlast the
             // lunge when the state ends early.
             UnityEngine.Object.Destroy(this.modelTransform.gameObject.GetComponent<TemporaryOverlay>());
+            if (trackingIndicatorTransform) UnityEngine.Object.Destroy(trackingIndicatorTransform.gameObject);
             characterBody.ClearTimedBuffs(RoR2Content.Buffs.Cloak);
             characterBody.ClearTimedBuffs(Rengar.HuntSpeed);
             AkSoundEngine.StopPlayingID(immersionID);

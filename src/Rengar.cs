@@ -180,10 +180,10 @@ namespace Rengar
             RegisterDisplays();
             Buffs();
             Hooks();
+            VFX.RegisterGenericEffects();
             // Must run after VFX fields used as ghosts and impact effects are set; they are read
             // here when the projectiles are built.
             BolaStrike();
-            VFX.RegisterGenericEffects();
             ItemDisplays.RegisterDisplays();
             ItemDisplays.PopulateDisplays();
             // Built last so every list filled above is part of the content pack.

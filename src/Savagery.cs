@@ -92,7 +92,7 @@ namespace Rengar
 
         private void skillDef()
         {
-            LanguageAPI.Add("RENGAR_SAVAGERY_NAME", "Savagery Empowered");
+            LanguageAPI.Add("RENGAR_SAVAGERY_EMP_NAME", "Savagery Empowered");
             LanguageAPI.Add("RENGAR_SAVAGERY_DESCRIPTION", "Rengar brutally stabs his target for bonus damage. Ferocity effect: deals increased damage and grants Attack Speed.");
             // stockToConsume and requiredStock are 0, so the empowered stab can fire without
             // spending a charge; the slot only changes when an override is set or removed.
@@ -114,9 +114,9 @@ namespace Rengar
             Savagery.secondaryDef.icon = Rengar.MainAssetBundle.LoadAsset<Sprite>("skill1emp");          
             Savagery.secondaryDef.skillDescriptionToken = "RENGAR_SAVAGERY_DESCRIPTION";
             Savagery.secondaryDef.skillName = "RENGAR_SAVAGERY_NAME";
-            Savagery.secondaryDef.skillNameToken = "RENGAR_SAVAGERY_NAME";
+            Savagery.secondaryDef.skillNameToken = "RENGAR_SAVAGERY_EMP_NAME";
 
-            LanguageAPI.Add("RENGAR_BOLASTRIKE_NAME", "Bola Strike Empowered");
+            LanguageAPI.Add("RENGAR_BOLASTRIKE_EMP_NAME", "Bola Strike Empowered");
             LanguageAPI.Add("RENGAR_BOLASTRIKE_DESCRIPTION", "Rengar throws a bola, slowing the first target hit for a short duration. Ferocity effect: roots the target.");
             Savagery.utilityDef = ScriptableObject.CreateInstance<SkillDef>();
             // Runs on the "Slide" state machine rather than "Body", so it can overlap states on
@@ -138,7 +138,7 @@ namespace Rengar
             Savagery.utilityDef.icon = Rengar.MainAssetBundle.LoadAsset<Sprite>("skill3emp");          
             Savagery.utilityDef.skillDescriptionToken = "RENGAR_BOLASTRIKE_DESCRIPTION";
             Savagery.utilityDef.skillName = "RENGAR_BOLASTRIKE_NAME";
-            Savagery.utilityDef.skillNameToken = "RENGAR_BOLASTRIKE_NAME";
+            Savagery.utilityDef.skillNameToken = "RENGAR_BOLASTRIKE_EMP_NAME";
         }
 
         public override void OnExit()
