@@ -17,14 +17,10 @@ public class ChildLocator : MonoBehaviour
 
 namespace HG
 {
-    public struct ReadOnlyArray<T> : IEnumerable<T>
+    public struct ReadOnlyArray<T>
     {
         readonly T[] items;
         public ReadOnlyArray(T[] items) { this.items = items; }
-        public int Length => items.Length;
-        public T this[int i] => items[i];
-        public IEnumerator<T> GetEnumerator() => ((IEnumerable<T>)items).GetEnumerator();
-        IEnumerator IEnumerable.GetEnumerator() => items.GetEnumerator();
     }
 }
 
@@ -433,7 +429,6 @@ namespace RoR2.ContentManagement
     {
         readonly ContentPack pack;
         public ReadOnlyContentPack(ContentPack pack) { this.pack = pack; }
-        public string identifier => pack.identifier;
     }
 
     /// <summary>The game's content load: collects the providers, runs each one's three steps to
@@ -444,7 +439,6 @@ namespace RoR2.ContentManagement
         public static event Action<AddContentPackProviderDelegate> collectContentPackProviders;
         public static event Action<ReadOnlyArray<ReadOnlyContentPack>> onContentPacksAssigned;
 
-        public static GameObject[] bodyPrefabs = Array.Empty<GameObject>();
         public static GameObject[] masterPrefabs = Array.Empty<GameObject>();
         public static SurvivorDef[] survivorDefs = Array.Empty<SurvivorDef>();
 
@@ -465,7 +459,6 @@ namespace RoR2.ContentManagement
                 return args.output;
             }).ToList();
             providers.ForEach(p => RunToEnd(p.FinalizeAsync(new FinalizeAsyncArgs())));
-            bodyPrefabs = packs.SelectMany(p => p.bodyPrefabs).ToArray();
             masterPrefabs = packs.SelectMany(p => p.masterPrefabs).ToArray();
             survivorDefs = packs.SelectMany(p => p.survivorDefs).ToArray();
             onContentPacksAssigned?.Invoke(new ReadOnlyArray<ReadOnlyContentPack>(packs.Select(p => new ReadOnlyContentPack(p)).ToArray()));

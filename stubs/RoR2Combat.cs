@@ -35,7 +35,6 @@ namespace RoR2
         public float damage { get; private set; }
         public float crit { get; private set; }
         public float armor { get; private set; }
-        public float acceleration { get; private set; }
         public float moveSpeed { get; private set; }
         public float attackSpeed { get; private set; }
         public bool hasCloakBuff { get; private set; }
@@ -56,7 +55,6 @@ namespace RoR2
             crit = Stat(baseCrit, levelCrit);
             armor = Stat(baseArmor, levelArmor);
             attackSpeed = Stat(baseAttackSpeed, levelAttackSpeed);
-            acceleration = baseAcceleration;
             moveSpeed = Stat(baseMoveSpeed, levelMoveSpeed) * (HasBuff(RoR2Content.Buffs.CloakSpeed) ? 1.4f : 1f);
             if (HasBuff(RoR2Content.Buffs.Slow50)) moveSpeed *= 0.5f;
             hasCloakBuff = HasBuff(RoR2Content.Buffs.Cloak);
@@ -131,9 +129,7 @@ namespace RoR2
         public float damage, procCoefficient;
         public bool crit;
         public GameObject attacker, inflictor;
-        public Vector3 position, force;
         public DamageType damageType;
-        public DamageColorIndex damageColorIndex;
     }
 
     public class HealthComponent : MonoBehaviour

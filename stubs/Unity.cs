@@ -162,9 +162,7 @@ namespace UnityEngine
         public Vector3 normalized => magnitude > 1e-5f ? this / magnitude : zero;
         public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
         public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
-        public static Vector3 operator -(Vector3 a) => new Vector3(-a.x, -a.y, -a.z);
         public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
-        public static Vector3 operator *(float d, Vector3 a) => a * d;
         public static Vector3 operator /(Vector3 a, float d) => new Vector3(a.x / d, a.y / d, a.z / d);
         public static float Dot(Vector3 a, Vector3 b) => a.x * b.x + a.y * b.y + a.z * b.z;
         public static Vector3 Cross(Vector3 a, Vector3 b) => new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
@@ -236,7 +234,6 @@ namespace UnityEngine
     public static class Time
     {
         public static float fixedDeltaTime => 0.02f;
-        public static float fixedTime { get; internal set; }
     }
 
     public static class Random
@@ -245,7 +242,6 @@ namespace UnityEngine
         public static Vector3 onUnitSphere => new Vector3((float)rng.NextDouble() - 0.5f, (float)rng.NextDouble() - 0.5f, (float)rng.NextDouble() - 0.5f).normalized;
     }
 
-    public class Keyframe { }
     public class AnimationCurve
     {
         public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd) => new AnimationCurve();
@@ -253,7 +249,7 @@ namespace UnityEngine
 
     public class Animator : Behaviour
     {
-        public readonly Dictionary<string, float> floats = new Dictionary<string, float>();
+        readonly Dictionary<string, float> floats = new Dictionary<string, float>();
         public void SetFloat(string name, float value) => floats[name] = value;
         public float GetFloat(string name) => floats.TryGetValue(name, out var v) ? v : 0f;
     }
@@ -298,7 +294,6 @@ namespace UnityEngine
                 }
                 return sharedMaterial;
             }
-            set => sharedMaterial = value;
         }
     }
     public class SkinnedMeshRenderer : Renderer { public Mesh sharedMesh; }
@@ -442,7 +437,6 @@ namespace UnityEngine
                 foreach (var b in objects.Where(o => o.activeInHierarchy).SelectMany(o => o.GetComponents<MonoBehaviour>()).ToList())
                     if (!b.destroyed && b.enabled) Send(b, message);
             EndFrame();
-            Time.fixedTime += Time.fixedDeltaTime;
         }
 
         public static void Run(float seconds)

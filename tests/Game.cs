@@ -39,7 +39,7 @@ namespace Tests
 
         public static string Value(string[] block, string pattern) => block.Select(l => Regex.Match(l, pattern)).First(m => m.Success).Groups[1].Value;
 
-        public static float Number(string[] block, string pattern) => float.Parse(Value(block, pattern), CultureInfo.InvariantCulture);
+        public static float Number(string[] block, string pattern) => float.Parse(Value(block, pattern).TrimEnd(';'), CultureInfo.InvariantCulture);
 
         /// <summary>Each hit in the block: the damage given, its type and the health lost.</summary>
         public static List<(float damage, bool crit, string type, float lost)> Hits(string[] block) => block
