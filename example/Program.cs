@@ -54,10 +54,11 @@ static class Program
             var words = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
             for (int i = 0; i < words.Length; i++)
             {
-                bool takesNumber = words[i] == "primary" || words[i] == "wait" || words[i] == "skin";
+                var command = words[i];
+                bool takesNumber = command == "primary" || command == "wait" || command == "skin";
                 var number = takesNumber && i + 1 < words.Length ? float.Parse(words[++i], CultureInfo.InvariantCulture) : 0f;
-                Console.WriteLine($"> {words[i - (takesNumber ? 1 : 0)]}{(takesNumber ? " " + F(number) : "")}");
-                Do(words[i - (takesNumber ? 1 : 0)], number);
+                Console.WriteLine($"> {command}{(takesNumber ? " " + F(number) : "")}");
+                Do(command, number);
                 Report();
             }
         }

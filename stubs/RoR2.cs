@@ -83,11 +83,10 @@ namespace RoR2
     /// <summary>The game's own content that src/ refers to.</summary>
     public static class RoR2Content
     {
-        static T Def<T>(string name, Action<T> set = null) where T : ScriptableObject
+        internal static T Def<T>(string name) where T : ScriptableObject
         {
             var def = ScriptableObject.CreateInstance<T>();
             def.name = name;
-            set?.Invoke(def);
             return def;
         }
 
@@ -95,9 +94,9 @@ namespace RoR2
         {
             public static readonly BuffDef Cloak = Def<BuffDef>("Cloak");
             public static readonly BuffDef CloakSpeed = Def<BuffDef>("CloakSpeed");
-            public static readonly BuffDef Slow50 = Def<BuffDef>("Slow50", b => b.isDebuff = true);
-            public static readonly BuffDef Bleeding = Def<BuffDef>("Bleeding", b => b.isDebuff = true);
-            public static readonly BuffDef Weak = Def<BuffDef>("Weak", b => b.isDebuff = true);
+            public static readonly BuffDef Slow50 = Def<BuffDef>("Slow50");
+            public static readonly BuffDef Bleeding = Def<BuffDef>("Bleeding");
+            public static readonly BuffDef Weak = Def<BuffDef>("Weak");
         }
 
         public static class Equipment

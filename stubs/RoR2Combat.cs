@@ -134,8 +134,7 @@ namespace RoR2
 
     public class HealthComponent : MonoBehaviour
     {
-        static readonly BuffDef Stunned = Stun();
-        static BuffDef Stun() { var b = ScriptableObject.CreateInstance<BuffDef>(); b.name = "Stunned"; b.isDebuff = true; return b; }
+        static readonly BuffDef Stunned = RoR2Content.Def<BuffDef>("Stunned");
 
         public float health, shield, barrier, magnetiCharge, globalDeathEventChanceCoefficient;
         public CharacterBody body;
@@ -350,8 +349,6 @@ namespace RoR2
             state?.FixedUpdate();
         }
 
-        void Update() => state?.Update();
-
         public static EntityStateMachine FindByCustomName(GameObject gameObject, string customName) =>
             gameObject.GetComponents<EntityStateMachine>().FirstOrDefault(m => m.customName == customName);
     }
@@ -449,8 +446,7 @@ namespace KinematicCharacterController
         public RigidbodyInteractionType RigidbodyInteractionType;
         public Vector3 PlanarConstraintAxis;
         public StepHandlingMethod StepHandling;
-        public bool isGrounded = true;
-        public void ForceUnground() => isGrounded = false;
+        public void ForceUnground() { }
     }
 }
 
@@ -481,7 +477,6 @@ namespace EntityStates
         public virtual void OnEnter() { }
         public virtual void OnExit() { }
         public virtual void FixedUpdate() => fixedAge += Time.fixedDeltaTime;
-        public virtual void Update() { }
         public virtual InterruptPriority GetMinimumInterruptPriority() => InterruptPriority.Any;
         public virtual void OnSerialize(NetworkWriter writer) { }
         public virtual void OnDeserialize(NetworkReader reader) { }
