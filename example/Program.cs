@@ -15,6 +15,7 @@ using UnityEngine.UI;
 static class Program
 {
     static CharacterBody body, enemy;
+    static CharacterMaster player, monster;
     static HUD hud;
     static int recordsShown, chatShown;
 
@@ -69,19 +70,26 @@ static class Program
         for (string line; (line = Console.ReadLine()) != null;) yield return line;
     }
 
-    // What the game does when a run starts: its events, the masters, Rengar's body, one enemy
-    // ahead of it, and the HUD.
+    // What the game does when a run starts: its event, the masters, and the first stage.
     static void StartRun(SurvivorDef survivor)
     {
         new GameObject("Run").AddComponent<Run>();
-        new GameObject("Stage").AddComponent<Stage>();
-        var player = new GameObject("PlayerMaster").AddComponent<CharacterMaster>();
+        player = new GameObject("PlayerMaster").AddComponent<CharacterMaster>();
         player.bodyPrefab = survivor.bodyPrefab;
-        body = UnityEngine.Object.Instantiate(survivor.bodyPrefab, Vector3.zero, Quaternion.identity).GetComponent<CharacterBody>();
+        monster = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/CharacterMasters/CommandoMonsterMaster")).GetComponent<CharacterMaster>();
+        StartStage();
+        recordsShown = Records.All.Count;
+    }
+
+    // What the game does when a stage starts: its event, Rengar's body from its master, one enemy
+    // ahead of it, and the HUD.
+    static void StartStage()
+    {
+        new GameObject("Stage").AddComponent<Stage>();
+        body = UnityEngine.Object.Instantiate(player.bodyPrefab, Vector3.zero, Quaternion.identity).GetComponent<CharacterBody>();
         body.master = player;
         body.GetComponent<TeamComponent>().teamIndex = TeamIndex.Player;
 
-        var monster = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/CharacterMasters/CommandoMonsterMaster")).GetComponent<CharacterMaster>();
         enemy = UnityEngine.Object.Instantiate(monster.bodyPrefab, new Vector3(0, 0, 3), Quaternion.identity).GetComponent<CharacterBody>();
         enemy.name = "Enemy";
         enemy.master = monster;
@@ -93,7 +101,6 @@ static class Program
 
         hud = new GameObject("HUD").AddComponent<HUD>();
         Engine.Step();
-        recordsShown = Records.All.Count;
     }
 
     static void Press(int skill, bool down)
@@ -126,7 +133,12 @@ static class Program
         {
             case "wait": Engine.Run(number); return;
             case "boss": new GameObject("BossGroup").AddComponent<BossGroup>().OnDefeatedServer(); break;
-            case "stage": new GameObject("Stage").AddComponent<Stage>(); break;
+            case "stage":
+                // The stage's bodies and HUD go with the old scene; the masters stay.
+                foreach (var old in new Component[] { body, enemy, hud }) UnityEngine.Object.Destroy(old.gameObject);
+                Engine.EndFrame();
+                StartStage();
+                return;
             case "run": new GameObject("Run").AddComponent<Run>(); break;
             case "skin":
                 var model = body.GetComponent<ModelLocator>().modelTransform;

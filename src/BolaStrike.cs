@@ -9,8 +9,8 @@ using UnityEngine;
 namespace Rengar
 {
     /// <summary>
-    /// Basic bola throw. It adds one ferocity, and if the bar was already at 3 on entry it swaps
-    /// the secondary and utility slots to their empowered versions when it ends.
+    /// Basic bola throw. It adds one ferocity, and if the bar stands at 3 or more when it ends it
+    /// swaps the secondary and utility slots to their empowered versions.
     /// </summary>
     internal class BolaStrike : BaseSkillState
     {
@@ -30,12 +30,11 @@ namespace Rengar
         {
             base.OnEnter();
 
-            // Read before AddFerocity, so this holds the value from before this cast. A third cast
-            // reads 2 and does not empower; the fourth reads 3.
-            ferocityBarValue = GetComponent<FerocityController>().ferocityBarValue;
-
-
             GetComponent<FerocityController>().AddFerocity();
+
+            // Read after AddFerocity, so this holds the value this cast brought the bar to, even if
+            // the state ends before its first FixedUpdate. The third cast reads 3 and empowers.
+            ferocityBarValue = GetComponent<FerocityController>().ferocityBarValue;
 
             // duration is still zero here, so this aim window is 2 seconds.
             base.StartAimMode(duration + 2f, false);
@@ -71,9 +70,8 @@ namespace Rengar
 
             EffectManager.SimpleEffect(VFX.slingNetCast, aimRay.origin, Util.QuaternionSafeLookRotation(aimRay.direction), true);
 
-            // Builds new SkillDefs and registers text on every cast, overwriting the shared static
-            // definitions.
-            skillDef();
+            // Builds the empowered SkillDefs and registers their text on the first cast only.
+            if (secondaryDef == null) skillDef();
         }
 
         private void skillDef()
@@ -132,22 +130,22 @@ namespace Rengar
         {
             base.OnExit();
 
-            // Exact float comparison. Once the bar passes 3 without reset, this no longer matches,
-            // so empowerment happens only when the value is exactly 3.
-            if (ferocityBarValue == 3f)
+            // 3 or more, so a cast that ends after another cast has raised the bar past 3 still
+            // empowers.
+            if (ferocityBarValue >= 3f)
             {
                 AkSoundEngine.PostEvent(Rengar.barfull, characterBody.gameObject);
 
                 secondarySkillSlot = skillLocator ? skillLocator.secondary : null;
                 if ((bool)secondarySkillSlot)
                 {
-                    secondarySkillSlot.SetSkillOverride(this, secondaryDef, GenericSkill.SkillOverridePriority.Replacement);
+                    secondarySkillSlot.SetSkillOverride(gameObject, secondaryDef, GenericSkill.SkillOverridePriority.Replacement);
                 }
 
                 utilitySkillSlot = skillLocator ? skillLocator.utility : null;
                 if ((bool)utilitySkillSlot)
                 {
-                    utilitySkillSlot.SetSkillOverride(this, utilityDef, GenericSkill.SkillOverridePriority.Replacement);
+                    utilitySkillSlot.SetSkillOverride(gameObject, utilityDef, GenericSkill.SkillOverridePriority.Replacement);
                 }
             }
 
@@ -156,9 +154,7 @@ namespace Rengar
         public override void FixedUpdate()
         {
             base.FixedUpdate();
-            // Re-reading here replaces the value captured on entry with the one after AddFerocity,
-            // so by OnExit it is usually one higher. A bar at 2 on entry becomes 3 and empowers at
-            // exit.
+            // Re-reading here picks up ferocity that another cast adds while this one runs.
             ferocityBarValue = GetComponent<FerocityController>().ferocityBarValue;
             if (base.fixedAge >= this.duration && base.isAuthority)
             {

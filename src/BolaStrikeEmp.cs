@@ -77,9 +77,8 @@ namespace Rengar
             EffectManager.SimpleEffect(VFX.slingNetEmp, aimRay.origin, Util.QuaternionSafeLookRotation(aimRay.direction), true);
         }
         /// <summary>
-        /// Sets overrides with this state as the source, separate from the BolaStrike overrides
-        /// that were never removed. Which skill shows depends on how the slot ranks overrides of
-        /// equal priority.
+        /// Unsets the overrides that BolaStrike or Savagery set, keyed to the body, so the normal
+        /// skills show again.
         /// </summary>
         public override void OnExit()
         {
@@ -88,13 +87,15 @@ namespace Rengar
             BolaStrike.secondarySkillSlot = skillLocator ? skillLocator.secondary : null;
             if ((bool)BolaStrike.secondarySkillSlot)
             {
-                BolaStrike.secondarySkillSlot.SetSkillOverride(this, Rengar.savageryDef, GenericSkill.SkillOverridePriority.Replacement);
+                BolaStrike.secondarySkillSlot.UnsetSkillOverride(gameObject, BolaStrike.secondaryDef, GenericSkill.SkillOverridePriority.Replacement);
+                BolaStrike.secondarySkillSlot.UnsetSkillOverride(gameObject, Savagery.secondaryDef, GenericSkill.SkillOverridePriority.Replacement);
             }
 
             BolaStrike.utilitySkillSlot = skillLocator ? skillLocator.utility : null;
             if ((bool)BolaStrike.utilitySkillSlot)
             {
-                BolaStrike.utilitySkillSlot.SetSkillOverride(this, Rengar.bolaDef, GenericSkill.SkillOverridePriority.Replacement);
+                BolaStrike.utilitySkillSlot.UnsetSkillOverride(gameObject, BolaStrike.utilityDef, GenericSkill.SkillOverridePriority.Replacement);
+                BolaStrike.utilitySkillSlot.UnsetSkillOverride(gameObject, Savagery.utilityDef, GenericSkill.SkillOverridePriority.Replacement);
             }
 
 

@@ -2,6 +2,7 @@ using RoR2;
 using UnityEngine;
 using RoR2.UI;
 using UnityEngine.UI;
+using System.Collections.Generic;
 
 namespace Rengar
 {
@@ -24,9 +25,16 @@ namespace Rengar
 
         /// <summary>
         /// Grows by one per defeated boss group and is cleared only when a run starts, so ranks
-        /// carry across stages. Thresholds are 1, 3, 6 and 10 for ranks 1 to 4.
+        /// carry across stages. Thresholds are 1, 3, 6 and 10 for ranks 1 to 4. It is kept per
+        /// master, which lasts the run, since each stage spawns a new body.
         /// </summary>
-        internal float trophyStackValue { get; set; }
+        internal float trophyStackValue
+        {
+            get { trophies.TryGetValue(GetComponent<CharacterBody>().master, out float value); return value; }
+            set { trophies[GetComponent<CharacterBody>().master] = value; }
+        }
+
+        static readonly Dictionary<CharacterMaster, float> trophies = new Dictionary<CharacterMaster, float>();
 
         public float trophySpeedValue = 0f;
 
@@ -81,8 +89,8 @@ namespace Rengar
 
 
         /// <summary>
-        /// These static game events and HUD hooks are subscribed here and never removed, so each
-        /// controller that wakes adds another handler.
+        /// These static game events and HUD hooks are subscribed here and removed in OnDestroy, so
+        /// only the controllers of live bodies handle them.
         /// </summary>
         private void Awake()
         {
@@ -103,6 +111,15 @@ namespace Rengar
             // whichever HUD instance is updating.
             On.RoR2.UI.HUD.Awake += FerocityBar;
             On.RoR2.UI.HUD.Update += FerocityBarUpdate;
+        }
+
+        private void OnDestroy()
+        {
+            Stage.onStageStartGlobal -= OnStageChange;
+            Run.onRunStartGlobal -= OnGameEnd;
+            BossGroup.onBossGroupDefeatedServer -= BossGroup_onBossGroupDefeatedServer;
+            On.RoR2.UI.HUD.Awake -= FerocityBar;
+            On.RoR2.UI.HUD.Update -= FerocityBarUpdate;
         }
 
         public void ResetFerocity()
@@ -131,7 +148,7 @@ namespace Rengar
 
         /// <summary>
         /// Adds one trophy stack per master whose body prefab is Rengar, so two Rengar masters at
-        /// one boss kill add two stacks to this controller. Rank messages fire only on exact
+        /// one boss kill add two stacks to this controller's master. Rank messages fire only on exact
         /// equality, so a jump past a threshold skips its message.
         /// </summary>
         private void BossGroup_onBossGroupDefeatedServer(BossGroup obj)

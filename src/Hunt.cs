@@ -75,6 +75,9 @@ namespace Rengar
                 }
             }
 
+            // This writes to the shared eyeFlash prefab before the flash is spawned, so this flash
+            // and every later spawn of it last the hunt.
+            VFX.eyeFlash.GetComponent<DestroyOnTimer>().duration = Rengar.huntDuration;
             EffectManager.SimpleMuzzleFlash(VFX.eyeFlash, base.gameObject, "MuzzleEye", true);
             
             ultCastID = AkSoundEngine.PostEvent(Rengar.ult_cast, characterBody.gameObject);
@@ -88,10 +91,6 @@ namespace Rengar
                 // Haste
                 characterBody.AddTimedBuff(Rengar.HuntSpeed, Rengar.huntDuration);
             }
-
-            // This writes to the shared eyeFlash prefab, so the change reaches every later spawn
-            // of it, not only this cast.
-            VFX.eyeFlash.GetComponent<DestroyOnTimer>().duration = Rengar.huntDuration;
         }
 
         /// <summary>

@@ -55,6 +55,7 @@ namespace Rengar
 
         public override void OnEnter()
         {
+            base.OnEnter();
             stopwatch = 0f;
             // E.g. attack speed 2 makes the 0.4 s base duration 0.2 s.
             this.duration = this.baseDuration / this.attackSpeedStat;
@@ -73,7 +74,7 @@ namespace Rengar
             }
 
             // The attack is reused if already set, and fired once on entry only, so the hit box is
-            // checked on that frame alone.
+            // checked on that frame alone; only the authority fires it, so it hits once.
             if (this.attack == null) this.attack = new OverlapAttack();
             this.attack.damageType = DamageType.WeakOnHit;
             this.attack.attacker = base.gameObject;
@@ -89,7 +90,7 @@ namespace Rengar
             this.attack.isCrit = true;
             // Caps the strike to one victim even when several overlap the hit box.
             this.attack.maximumOverlapTargets = 1;
-            this.attack.Fire(null);
+            if (base.isAuthority) this.attack.Fire(null);
         }
 
         public override void OnExit()

@@ -1398,9 +1398,9 @@ namespace Rengar
             var model = characterPrefab;
             var mdl = model.GetComponentInChildren<ModelLocator>().modelTransform.gameObject;
             var charMdl = mdl.GetComponent<CharacterModel>();
-            // Despite the name, this is the Commando's item display rule set. Writing into it by
-            // reflection below changes that shared asset too, not only this character's copy.
-            var mage = Resources.Load<GameObject>("Prefabs/CharacterBodies/CommandoBody").GetComponent<ModelLocator>().modelTransform.GetComponent<CharacterModel>().itemDisplayRuleSet;
+            // Despite the name, this is a copy of the Commando's item display rule set, so writing
+            // into it by reflection below leaves that shared asset as it is.
+            var mage = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/CharacterBodies/CommandoBody").GetComponent<ModelLocator>().modelTransform.GetComponent<CharacterModel>().itemDisplayRuleSet);
 
 
             // list stays empty, so every item rule group is cleared; only the two equipment groups

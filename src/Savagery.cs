@@ -37,10 +37,10 @@ namespace Rengar
         public override void OnEnter()
         {
             base.OnEnter();
-            // Read before AddFerocity, so this holds the meter as it was when the stab started;
-            // FixedUpdate later refreshes it to the post-add value that OnExit tests.
-            this.ferocityBarValue = base.GetComponent<FerocityController>().ferocityBarValue;
             GetComponent<FerocityController>().AddFerocity();
+            // Read after AddFerocity, so OnExit tests the value this stab brought the meter to even
+            // if the state ends before its first FixedUpdate; FixedUpdate keeps it current.
+            this.ferocityBarValue = base.GetComponent<FerocityController>().ferocityBarValue;
             base.characterBody.isSprinting = false;
             // Higher attack speed shortens the stab: at 2.0 attack speed the state lasts 0.10 s
             // instead of 0.20 s.
@@ -85,9 +85,8 @@ namespace Rengar
                     isCrit = base.RollCrit()
                 }.Fire(null);
             }
-            // Rebuilds both SkillDefs on every stab, replacing the static instances and
-            // re-registering the same language tokens each time.
-            skillDef();
+            // Builds both SkillDefs and registers their language tokens on the first stab only.
+            if (Savagery.secondaryDef == null) skillDef();
         }
 
         private void skillDef()
@@ -143,10 +142,10 @@ namespace Rengar
 
         public override void OnExit()
         {
-            // The value compared here is the one read in the last FixedUpdate, so the empowered
-            // skills are swapped in only when the controller reports exactly 3 at exit; the
-            // AddFerocity call in OnEnter has already been applied by then.
-            if(ferocityBarValue == 3)
+            // The value compared here is the one read in the last FixedUpdate (or in OnEnter, if
+            // none ran), so the empowered skills are swapped in when the controller reports 3 or
+            // more at exit; the AddFerocity call in OnEnter has already been applied by then.
+            if(ferocityBarValue >= 3)
             {
                 AkSoundEngine.PostEvent(Rengar.barfull , base.characterBody.gameObject);
 
@@ -155,15 +154,15 @@ namespace Rengar
                 Savagery.secondarySkillSlot = base.skillLocator ? base.skillLocator.secondary : null;
                 if (Savagery.secondarySkillSlot)
                 {
-                    // The override is keyed to this state instance as source; SavageryEmp sets its
-                    // own Replacement override with itself as source instead of removing this one.
-                    Savagery.secondarySkillSlot.SetSkillOverride(this, Savagery.secondaryDef, GenericSkill.SkillOverridePriority.Replacement);
+                    // The override is keyed to the body as source, so SavageryEmp and BolaStrikeEmp
+                    // can unset it.
+                    Savagery.secondarySkillSlot.SetSkillOverride(base.gameObject, Savagery.secondaryDef, GenericSkill.SkillOverridePriority.Replacement);
                 }
 
                 Savagery.utilitySkillSlot = base.skillLocator ? base.skillLocator.utility : null;
                 if (Savagery.utilitySkillSlot)
                 {
-                    Savagery.utilitySkillSlot.SetSkillOverride(this, Savagery.utilityDef, GenericSkill.SkillOverridePriority.Replacement);
+                    Savagery.utilitySkillSlot.SetSkillOverride(base.gameObject, Savagery.utilityDef, GenericSkill.SkillOverridePriority.Replacement);
                 }
             }
 

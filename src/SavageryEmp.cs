@@ -95,17 +95,19 @@ namespace Rengar
         public override void OnExit()
         {
             // Puts the base secondary and utility skill defs back in place, undoing the swap made
-            // when the meter filled.
+            // when the meter filled: the overrides that Savagery or BolaStrike set are unset.
             Savagery.secondarySkillSlot = base.skillLocator ? base.skillLocator.secondary : null;
             if (Savagery.secondarySkillSlot)
             {
-                Savagery.secondarySkillSlot.SetSkillOverride(this, Rengar.savageryDef, GenericSkill.SkillOverridePriority.Replacement);
+                Savagery.secondarySkillSlot.UnsetSkillOverride(base.gameObject, Savagery.secondaryDef, GenericSkill.SkillOverridePriority.Replacement);
+                Savagery.secondarySkillSlot.UnsetSkillOverride(base.gameObject, BolaStrike.secondaryDef, GenericSkill.SkillOverridePriority.Replacement);
             }
 
             Savagery.utilitySkillSlot = base.skillLocator ? base.skillLocator.utility : null;
             if (Savagery.utilitySkillSlot)
             {
-                Savagery.utilitySkillSlot.SetSkillOverride(this, Rengar.bolaDef, GenericSkill.SkillOverridePriority.Replacement);
+                Savagery.utilitySkillSlot.UnsetSkillOverride(base.gameObject, Savagery.utilityDef, GenericSkill.SkillOverridePriority.Replacement);
+                Savagery.utilitySkillSlot.UnsetSkillOverride(base.gameObject, BolaStrike.utilityDef, GenericSkill.SkillOverridePriority.Replacement);
             }
 
             base.OnExit();

@@ -286,6 +286,8 @@ namespace RoR2
             if (this.skillDef.fullRestockOnAssign) stock = this.skillDef.baseMaxStock;
         }
 
+        public void UnsetSkillOverride(object source, SkillDef skillDef, SkillOverridePriority priority) => overrides.Remove((source, skillDef, priority));
+
         public bool ExecuteIfReady()
         {
             var def = skillDef;

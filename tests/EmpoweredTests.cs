@@ -50,6 +50,16 @@ namespace Tests
         }
 
         [Fact]
+        public void AStabWhileTheThirdBolaFliesStillSwapsAndTheEmpoweredStabSwapsBack()
+        {
+            var game = Play("utility wait 5 utility wait 5 utility secondary wait 1 secondary wait 1");
+            Assert.Equal(4f, Number(game.Block(6), @"ferocity (\S+)"));
+            Assert.Equal("SavageryEmp \"Savagery Empowered\"", Slot(game.Block(6), "secondary"));
+            Assert.Equal("Savagery \"Savagery\"", Slot(game.Block(8), "secondary"));
+            Assert.Equal("BolaStrike \"Bola Strike\"", Slot(game.Block(8), "utility"));
+        }
+
+        [Fact]
         public void HuntCloaksMarksTheEnemyThenLungesWithAnArmourIgnoringStrike()
         {
             var game = Play("special wait 5 wait 0.1");

@@ -42,12 +42,17 @@ namespace Tests
         [Fact]
         public void NewStageClearsFerocityAndNewRunClearsTrophies()
         {
-            var game = Play("secondary wait 9 secondary stage boss run");
-            Assert.Equal(0f, Number(game.Block(3), @"ferocity (\S+)"));
-            Assert.All(game.Block(3).Where(l => l.StartsWith("hud FerocityBar")), l => Assert.Contains("RGBA(0.000, 0.000, 0.000, 0.000)", l));
-            Assert.Equal(1f, Number(game.Block(4), @"trophies (\S+)"));
-            Assert.Equal(0f, Number(game.Block(5), @"trophies (\S+)"));
-            Assert.All(game.Block(5).Where(l => l.StartsWith("hud RengarTrophy")), l => Assert.Contains("RGBA(0.000, 0.000, 0.000, 0.000)", l));
+            // A new stage spawns a new body and HUD; the trophies stay with the master.
+            var game = Play("boss secondary wait 9 secondary stage boss run");
+            var stage = game.Block(4);
+            Assert.Equal(0f, Number(stage, @"ferocity (\S+)"));
+            Assert.All(stage.Where(l => l.StartsWith("hud FerocityBar")), l => Assert.Contains("RGBA(0.000, 0.000, 0.000, 0.000)", l));
+            Assert.Equal(1f, Number(stage, @"trophies (\S+)"));
+            Assert.Equal(8, stage.Count(l => l.StartsWith("hud ")));
+            Assert.Contains(stage, l => l.StartsWith("hud RengarTrophyBarImage1") && l.Contains("RGBA(1.000"));
+            Assert.Equal(2f, Number(game.Block(5), @"trophies (\S+)"));
+            Assert.Equal(0f, Number(game.Block(6), @"trophies (\S+)"));
+            Assert.All(game.Block(6).Where(l => l.StartsWith("hud RengarTrophy")), l => Assert.Contains("RGBA(0.000, 0.000, 0.000, 0.000)", l));
         }
     }
 }
