@@ -1077,7 +1077,7 @@ namespace Rengar
         }
         private void PassiveSetup()
         {
-            SkillLocator mySkillLocator2 = characterPrefab.GetComponent<SkillLocator>();
+            SkillLocator mySkillLocator = characterPrefab.GetComponent<SkillLocator>();
 
             LanguageAPI.Add("RENGAR_PASSIVE_NAME", "Unseen Predator");
             LanguageAPI.Add("RENGAR_PASSIVE_DESCRIPTION", "Innate: Rengar's attacks are Critical Strikes when striking an enemy from behind."
@@ -1089,11 +1089,11 @@ namespace Rengar
                 + "                                                                                           <style=cKeywordName>Ferocity</style>"
                 + "<style=cSub>FEROCITY: Rengar generates 1 Ferocity whenever he casts a basic ability. Reaching 3 Ferocity makes his next basic ability empowered.");
 
-            mySkillLocator2.passiveSkill.enabled = true;
-            mySkillLocator2.passiveSkill.skillNameToken = "RENGAR_PASSIVE_NAME";
-            mySkillLocator2.passiveSkill.skillDescriptionToken = "RENGAR_PASSIVE_DESCRIPTION";
-            mySkillLocator2.passiveSkill.icon = MainAssetBundle.LoadAsset<Sprite>("rengar_passive");
-            mySkillLocator2.passiveSkill.keywordToken = "TROPHY_KEYWORD";
+            mySkillLocator.passiveSkill.enabled = true;
+            mySkillLocator.passiveSkill.skillNameToken = "RENGAR_PASSIVE_NAME";
+            mySkillLocator.passiveSkill.skillDescriptionToken = "RENGAR_PASSIVE_DESCRIPTION";
+            mySkillLocator.passiveSkill.icon = MainAssetBundle.LoadAsset<Sprite>("rengar_passive");
+            mySkillLocator.passiveSkill.keywordToken = "TROPHY_KEYWORD";
 
 
         }
@@ -1155,7 +1155,7 @@ namespace Rengar
         }
         private void SecondarySetup()
         {
-            SkillLocator mySkillLocator2 = characterPrefab.GetComponent<SkillLocator>();
+            SkillLocator mySkillLocator = characterPrefab.GetComponent<SkillLocator>();
 
             LanguageAPI.Add("RENGAR_SAVAGERY_NAME", "Savagery");
             LanguageAPI.Add("RENGAR_SAVAGERY_DESCRIPTION", "Rengar brutally stabs his target for bonus damage. Ferocity effect: deals increased damage and grants Attack Speed.");
@@ -1188,17 +1188,17 @@ namespace Rengar
             savageryDef.skillNameToken = "RENGAR_SAVAGERY_NAME";
             LoadoutAPI.AddSkillDef(savageryDef);
 
-            mySkillLocator2.secondary = characterPrefab.AddComponent<GenericSkill>();
+            mySkillLocator.secondary = characterPrefab.AddComponent<GenericSkill>();
 
-            SkillFamily newFamily21 = ScriptableObject.CreateInstance<SkillFamily>();
+            SkillFamily newFamily = ScriptableObject.CreateInstance<SkillFamily>();
 
-            newFamily21.variants = new SkillFamily.Variant[1];
-            LoadoutAPI.AddSkillFamily(newFamily21);
-            mySkillLocator2.secondary.SetFieldValue("_skillFamily", newFamily21);
+            newFamily.variants = new SkillFamily.Variant[1];
+            LoadoutAPI.AddSkillFamily(newFamily);
+            mySkillLocator.secondary.SetFieldValue("_skillFamily", newFamily);
 
-            SkillFamily skillFamily21 = mySkillLocator2.secondary.skillFamily;
+            SkillFamily skillFamily = mySkillLocator.secondary.skillFamily;
 
-            skillFamily21.variants[0] = new SkillFamily.Variant
+            skillFamily.variants[0] = new SkillFamily.Variant
             {
                 skillDef = savageryDef,
                 unlockableName = "",
@@ -1208,7 +1208,7 @@ namespace Rengar
         }
         private void UtilitySetup()
         {
-            SkillLocator mySkillLocator3 = characterPrefab.GetComponent<SkillLocator>();
+            SkillLocator mySkillLocator = characterPrefab.GetComponent<SkillLocator>();
 
             LanguageAPI.Add("RENGAR_BOLASTRIKE_NAME", "Bola Strike");
             LanguageAPI.Add("RENGAR_BOLASTRIKE_DESCRIPTION", "Rengar throws a bola, slowing the first target hit for a short duration. Ferocity effect: roots the target.");
@@ -1237,17 +1237,17 @@ namespace Rengar
             bolaDef.skillNameToken = "RENGAR_BOLASTRIKE_NAME";
             LoadoutAPI.AddSkillDef(bolaDef);
 
-            mySkillLocator3.utility = characterPrefab.AddComponent<GenericSkill>();
+            mySkillLocator.utility = characterPrefab.AddComponent<GenericSkill>();
 
 
-            SkillFamily newFamily31 = ScriptableObject.CreateInstance<SkillFamily>();
+            SkillFamily newFamily = ScriptableObject.CreateInstance<SkillFamily>();
 
-            newFamily31.variants = new SkillFamily.Variant[1];
-            LoadoutAPI.AddSkillFamily(newFamily31);
-            mySkillLocator3.utility.SetFieldValue("_skillFamily", newFamily31);
+            newFamily.variants = new SkillFamily.Variant[1];
+            LoadoutAPI.AddSkillFamily(newFamily);
+            mySkillLocator.utility.SetFieldValue("_skillFamily", newFamily);
 
-            SkillFamily skillFamily31 = mySkillLocator3.utility.skillFamily;
-            skillFamily31.variants[0] = new SkillFamily.Variant
+            SkillFamily skillFamily = mySkillLocator.utility.skillFamily;
+            skillFamily.variants[0] = new SkillFamily.Variant
             {
                 skillDef = bolaDef,
                 unlockableName = "",
@@ -1257,7 +1257,7 @@ namespace Rengar
 
         private void SpecialSetup()
         {
-            SkillLocator mySkillLocator4 = characterPrefab.GetComponent<SkillLocator>();
+            SkillLocator mySkillLocator = characterPrefab.GetComponent<SkillLocator>();
 
             LanguageAPI.Add("RENGAR_HUNT_NAME", "Thrill of the Hunt");
             LanguageAPI.Add("RENGAR_HUNT_DESCRIPTION", "Rengar's predatory instincts take over, Camouflaging him and revealing the nearest enemy in a large radius around him. During Thrill of the Hunt, Rengar gains Movement Speed and he can leap to the tracked enemy, and bypasses their armor.");
@@ -1283,16 +1283,16 @@ namespace Rengar
             hunt.skillNameToken = "RENGAR_HUNT_NAME";
             LoadoutAPI.AddSkillDef(hunt);
 
-            mySkillLocator4.special = characterPrefab.AddComponent<GenericSkill>();
+            mySkillLocator.special = characterPrefab.AddComponent<GenericSkill>();
 
-            SkillFamily newFamily4 = ScriptableObject.CreateInstance<SkillFamily>();
+            SkillFamily newFamily = ScriptableObject.CreateInstance<SkillFamily>();
 
-            newFamily4.variants = new SkillFamily.Variant[1];
-            LoadoutAPI.AddSkillFamily(newFamily4);
-            mySkillLocator4.special.SetFieldValue("_skillFamily", newFamily4);
+            newFamily.variants = new SkillFamily.Variant[1];
+            LoadoutAPI.AddSkillFamily(newFamily);
+            mySkillLocator.special.SetFieldValue("_skillFamily", newFamily);
 
-            SkillFamily skillFamily4 = mySkillLocator4.special.skillFamily;
-            skillFamily4.variants[0] = new SkillFamily.Variant
+            SkillFamily skillFamily = mySkillLocator.special.skillFamily;
+            skillFamily.variants[0] = new SkillFamily.Variant
             {
                 skillDef = hunt,
                 unlockableName = "",
