@@ -1313,10 +1313,10 @@ namespace Rengar
             moveSpeedBuff.isDebuff = false;
             moveSpeedBuff.eliteDef = null;
 
-            var walkSpeedBuffCustom = new CustomBuff(moveSpeedBuff);
+            var moveSpeedBuffCustom = new CustomBuff(moveSpeedBuff);
 
             // The BuffDef itself is kept in a static field so the hook can check it with HasBuff.
-            R2API.BuffAPI.Add(walkSpeedBuffCustom);
+            R2API.BuffAPI.Add(moveSpeedBuffCustom);
 
             HuntSpeed = moveSpeedBuff;
 
@@ -1328,9 +1328,9 @@ namespace Rengar
             savageryBuff.isDebuff = false;
             savageryBuff.eliteDef = null;
 
-            var walkSpeedBuffCustom2 = new CustomBuff(savageryBuff);
+            var savageryBuffCustom = new CustomBuff(savageryBuff);
 
-            R2API.BuffAPI.Add(walkSpeedBuffCustom2);
+            R2API.BuffAPI.Add(savageryBuffCustom);
 
             SavageryEmpSpeed = savageryBuff;
         }
