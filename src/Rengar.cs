@@ -129,9 +129,9 @@ namespace Rengar
         // the call that set it last.
         internal float huntmoveSpeed;
 
-        public static List<ItemDisplayRuleSet.NamedRuleGroup> list;
+        public static List<ItemDisplayRuleSet.NamedRuleGroup> itemRuleGroups;
 
-        public static List<ItemDisplayRuleSet.NamedRuleGroup> list2;
+        public static List<ItemDisplayRuleSet.NamedRuleGroup> equipmentRuleGroups;
 
         public static GameObject capacitorPrefab;
 
@@ -1395,21 +1395,20 @@ namespace Rengar
         //Itemdisplay:
         public static void RegisterDisplays()
         {
-            var model = characterPrefab;
-            var mdl = model.GetComponentInChildren<ModelLocator>().modelTransform.gameObject;
+            var mdl = characterPrefab.GetComponentInChildren<ModelLocator>().modelTransform.gameObject;
             var charMdl = mdl.GetComponent<CharacterModel>();
-            // Despite the name, this is a copy of the Commando's item display rule set, so writing
-            // into it by reflection below leaves that shared asset as it is.
-            var mage = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/CharacterBodies/CommandoBody").GetComponent<ModelLocator>().modelTransform.GetComponent<CharacterModel>().itemDisplayRuleSet);
+            // A copy of the Commando's item display rule set, so writing into it by reflection
+            // below leaves that shared asset as it is.
+            var ruleSet = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/CharacterBodies/CommandoBody").GetComponent<ModelLocator>().modelTransform.GetComponent<CharacterModel>().itemDisplayRuleSet);
 
 
-            // list stays empty, so every item rule group is cleared; only the two equipment groups
-            // below are set.
-            list = new List<ItemDisplayRuleSet.NamedRuleGroup>();
-            list2 = new List<ItemDisplayRuleSet.NamedRuleGroup>();
+            // itemRuleGroups stays empty, so every item rule group is cleared; only the two
+            // equipment groups below are set.
+            itemRuleGroups = new List<ItemDisplayRuleSet.NamedRuleGroup>();
+            equipmentRuleGroups = new List<ItemDisplayRuleSet.NamedRuleGroup>();
 
 
-            list2.Add(new ItemDisplayRuleSet.NamedRuleGroup
+            equipmentRuleGroups.Add(new ItemDisplayRuleSet.NamedRuleGroup
             {
                 name = "Jetpack",
                 displayRuleGroup = new DisplayRuleGroup
@@ -1430,7 +1429,7 @@ namespace Rengar
                 }
             });
 
-            list2.Add(new ItemDisplayRuleSet.NamedRuleGroup
+            equipmentRuleGroups.Add(new ItemDisplayRuleSet.NamedRuleGroup
             {
                 name = "GoldGat",
                 displayRuleGroup = new DisplayRuleGroup
@@ -1455,24 +1454,19 @@ namespace Rengar
             // to reach them.
             System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static;
 
-            var list3 = list.ToArray();
-            var list4 = list2.ToArray();
+            typeof(ItemDisplayRuleSet).GetField("namedItemRuleGroups", flags).SetValue(ruleSet, itemRuleGroups.ToArray());
+            typeof(ItemDisplayRuleSet).GetField("namedEquipmentRuleGroups", flags).SetValue(ruleSet, equipmentRuleGroups.ToArray());
 
-            typeof(ItemDisplayRuleSet).GetField("namedItemRuleGroups", flags).SetValue(mage, list3);
-            typeof(ItemDisplayRuleSet).GetField("namedEquipmentRuleGroups", flags).SetValue(mage, list4);
-
-            charMdl.itemDisplayRuleSet = mage;
+            charMdl.itemDisplayRuleSet = ruleSet;
         }
 
         // Lookups are by lower-case name, so callers may pass any case. A missing key and a key
         // stored with null both give null.
         private static GameObject LoadDisplay(string name)
         {
-            bool result = itemDisplayPrefabs.ContainsKey(name.ToLower());
-            if (result)
+            if (itemDisplayPrefabs.ContainsKey(name.ToLower()))
             {
-                bool flag = itemDisplayPrefabs[name.ToLower()] != null;
-                if (flag)
+                if (itemDisplayPrefabs[name.ToLower()] != null)
                 {
                     return itemDisplayPrefabs[name.ToLower()];
                 }
