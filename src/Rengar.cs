@@ -164,9 +164,8 @@ namespace Rengar
             300f,
             new ConfigDescription("Changes the size of the Ferocity bar."));
 
-            // The default's z part is dropped when the Vector3 becomes a Vector2.
             barPosition = Config.Bind<Vector2>(new ConfigDefinition("Ferocity Bar Position", "Position"),
-            new Vector3(-684f, -217f),
+            new Vector2(-684f, -217f),
             new ConfigDescription("Changes the position of the Ferocity bar on the screen."));
 
             //=====FUNCTIONS=====//
@@ -281,9 +280,9 @@ namespace Rengar
             UnityEngine.Object.Destroy(Crosshair.GetComponent<RawImage>());
             // Destroy is deferred to the end of the frame, so changing the children while this
             // loop runs does not cut it short.
-            foreach (System.Object child in Crosshair.transform)
+            foreach (Transform child in Crosshair.transform)
             {
-                UnityEngine.Object.Destroy(((Transform)child).gameObject);
+                UnityEngine.Object.Destroy(child.gameObject);
             }
             // An empty array leaves the controller with no sprites to move by spread, since the
             // old children are gone.
@@ -296,7 +295,7 @@ namespace Rengar
 
 
             var crosshairRectTransform = image.transform as RectTransform;
-            crosshairRectTransform.localPosition = new Vector2(0f, 0f);
+            crosshairRectTransform.localPosition = Vector2.zero;
             // The config value is read once, when the prefab is built, so a change takes effect
             // only after a restart. Width and height are equal because preserveAspect below keeps
             // the sprite's shape inside the square.
@@ -305,7 +304,7 @@ namespace Rengar
             image.transform.SetParent(Crosshair.transform);
             image.AddComponent<Image>().sprite = MainAssetBundle.LoadAsset<Sprite>("crosshair");
             image.GetComponent<Image>().preserveAspect = true;
-            image.GetComponent<Image>().rectTransform.localPosition = new Vector3(0f, 0f, 0f);
+            image.GetComponent<Image>().rectTransform.localPosition = Vector3.zero;
             // crosshairMat is never assigned in this file, so the image uses whatever value it
             // holds when this line runs.
             image.GetComponent<Image>().material = crosshairMat;
@@ -324,27 +323,27 @@ namespace Rengar
             // Lowers the model so its feet line up with the bottom of the capsule collider, which
             // is 2.5 high and centred on the body.
             modelBase.transform.localPosition = new Vector3(0f, -0.85f, 0f);
-            modelBase.transform.localRotation = new Quaternion(0.0f, 0.0f, 0.0f, 1.0f);
-            modelBase.transform.localScale = new Vector3(1f, 1f, 1f);
+            modelBase.transform.localRotation = Quaternion.identity;
+            modelBase.transform.localScale = Vector3.one;
 
             GameObject cameraPivot = new GameObject("CameraPivot");
             cameraPivot.transform.parent = modelBase.transform;
             // Camera and aim heights are measured from ModelBase, so they move with the -0.85
             // offset above.
             cameraPivot.transform.localPosition = new Vector3(0f, 2.2f, 0f);
-            cameraPivot.transform.localRotation = new Quaternion(0.0f, 0.0f, 0.0f, 1.0f);
+            cameraPivot.transform.localRotation = Quaternion.identity;
             cameraPivot.transform.localScale = Vector3.one;
 
             GameObject aimOrigin = new GameObject("AimOrigin");
             aimOrigin.transform.parent = modelBase.transform;
             aimOrigin.transform.localPosition = new Vector3(0f, 1.4f, 0f);
-            aimOrigin.transform.localRotation = new Quaternion(0.0f, 0.0f, 0.0f, 1.0f);
+            aimOrigin.transform.localRotation = Quaternion.identity;
             aimOrigin.transform.localScale = Vector3.one;
 
             Transform modelTransform = model.transform;
             modelTransform.parent = modelBase.transform;
             modelTransform.localPosition = Vector3.zero;
-            modelTransform.localScale = new Vector3(1f, 1f, 1f);
+            modelTransform.localScale = Vector3.one;
             modelTransform.localRotation = Quaternion.identity;
 
             CharacterDirection characterDirection = characterPrefab.GetComponent<CharacterDirection>();
@@ -501,7 +500,7 @@ namespace Rengar
 
             // Unity's bool conversion is false for a missing or destroyed material, so the swap is
             // skipped and the mesh keeps what the bundle gave it.
-            bool flag = (bool)defaultSkinmat;
+            bool flag = defaultSkinmat;
             if (flag)
             {
                 // Instantiates a copy of the Commando material so that SetColor and SetTexture
@@ -558,7 +557,7 @@ namespace Rengar
 
             // Tests the material read from defaultSkin again, not the one from this skin's own
             // RendererInfos. The later skins reuse this flag without reading it again.
-            flag = (bool)defaultSkinmat;
+            flag = defaultSkinmat;
             if (flag)
             {
                 defaultSkinmat = UnityEngine.Object.Instantiate<Material>(Resources.Load<GameObject>("Prefabs/CharacterBodies/CommandoBody")
@@ -825,7 +824,7 @@ namespace Rengar
 
             HealthComponent healthComponent = characterPrefab.GetComponent<HealthComponent>();
             // Matches baseMaxHealth so the prefab starts full.
-            healthComponent.health = 135f;
+            healthComponent.health = bodyComponent.baseMaxHealth;
             healthComponent.shield = 0f;
             healthComponent.barrier = 0f;
             healthComponent.magnetiCharge = 0f;
@@ -868,7 +867,7 @@ namespace Rengar
             CapsuleCollider capsuleCollider = characterPrefab.GetComponent<CapsuleCollider>();
             capsuleCollider.isTrigger = false;
             capsuleCollider.material = null;
-            capsuleCollider.center = new Vector3(0f, 0f, 0f);
+            capsuleCollider.center = Vector3.zero;
             capsuleCollider.radius = 0.75f;
             capsuleCollider.height = 2.5f;
             capsuleCollider.direction = 1;
@@ -880,7 +879,7 @@ namespace Rengar
             // Sets the same capsule values as above again after the capsule is given to the motor.
             capsuleCollider.radius = 0.75f;
             capsuleCollider.height = 2.5f;
-            capsuleCollider.center = new Vector3(0f, 0f, 0f);
+            capsuleCollider.center = Vector3.zero;
             capsuleCollider.material = null;
             kinematicCharacterMotor.DetectDiscreteCollisions = false;
             kinematicCharacterMotor.GroundDetectionExtraDistance = 0f;
@@ -924,8 +923,8 @@ namespace Rengar
             // All four hit boxes hang off the BladeHitBox child and differ only in scale, so they
             // share its position and rotation.
             hitBoxObject.transform.parent = childLocator.FindChild("BladeHitBox").transform;
-            hitBoxObject.transform.localPosition = new Vector3(0f, 0f, 0f);
-            hitBoxObject.transform.localRotation = new Quaternion(0.0f, 0.0f, 0.0f, 1.0f);
+            hitBoxObject.transform.localPosition = Vector3.zero;
+            hitBoxObject.transform.localRotation = Quaternion.identity;
             hitBoxObject.transform.localScale = new Vector3(5f, 5f, 5f);
             hitBoxObject.layer = LayerIndex.projectile.intVal;
             HitBox hitBox = hitBoxObject.AddComponent<HitBox>();
@@ -942,8 +941,8 @@ namespace Rengar
 
             GameObject hitBoxObject2 = new GameObject("Attack2Hitbox");
             hitBoxObject2.transform.parent = childLocator.FindChild("BladeHitBox").transform;
-            hitBoxObject2.transform.localPosition = new Vector3(0f, 0f, 0f);
-            hitBoxObject2.transform.localRotation = new Quaternion(0.0f, 0.0f, 0.0f, 1.0f);
+            hitBoxObject2.transform.localPosition = Vector3.zero;
+            hitBoxObject2.transform.localRotation = Quaternion.identity;
             hitBoxObject2.transform.localScale = new Vector3(8f, 5f, 5f);
             hitBoxObject2.layer = LayerIndex.projectile.intVal;
             HitBox hitBox2 = hitBoxObject2.AddComponent<HitBox>();
@@ -958,8 +957,8 @@ namespace Rengar
 
             GameObject hitBoxObject3 = new GameObject("Attack3Hitbox");
             hitBoxObject3.transform.parent = childLocator.FindChild("BladeHitBox").transform;
-            hitBoxObject3.transform.localPosition = new Vector3(0f, 0f, 0f);
-            hitBoxObject3.transform.localRotation = new Quaternion(0.0f, 0.0f, 0.0f, 1.0f);
+            hitBoxObject3.transform.localPosition = Vector3.zero;
+            hitBoxObject3.transform.localRotation = Quaternion.identity;
             hitBoxObject3.transform.localScale = new Vector3(3f, 5f, 8f);
             hitBoxObject3.layer = LayerIndex.projectile.intVal;
             HitBox hitBox3 = hitBoxObject3.AddComponent<HitBox>();
@@ -974,8 +973,8 @@ namespace Rengar
 
             GameObject hitBoxObject4 = new GameObject("Skill1Hitbox");
             hitBoxObject4.transform.parent = childLocator.FindChild("BladeHitBox").transform;
-            hitBoxObject4.transform.localPosition = new Vector3(0f, 0f, 0f);
-            hitBoxObject4.transform.localRotation = new Quaternion(0.0f, 0.0f, 0.0f, 1.0f);
+            hitBoxObject4.transform.localPosition = Vector3.zero;
+            hitBoxObject4.transform.localRotation = Quaternion.identity;
             hitBoxObject4.transform.localScale = new Vector3(9f, 9f, 9f);
             hitBoxObject4.layer = LayerIndex.projectile.intVal;
             HitBox hitBox4 = hitBoxObject4.AddComponent<HitBox>();
