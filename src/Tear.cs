@@ -59,7 +59,7 @@ namespace Rengar
         private HurtBoxGroup hurtboxGroup;
 
         public float stepDistance;
-        public float lmao;
+        public float chainDelay;
 
         public static CharacterBody body;
 
@@ -82,7 +82,7 @@ namespace Rengar
             this.modelTransform = base.GetModelTransform();
             this.attackDuration = this.baseComboAttackDuration / this.attackSpeedStat;
             // Time before input can chain the next hit: at 2.0 attack speed, 0.4 / 2 = 0.2 s.
-            this.lmao = 0.4f / this.attackSpeedStat;
+            this.chainDelay = 0.4f / this.attackSpeedStat;
             if (this.modelTransform)
             {
                 this.characterModel = this.modelTransform.GetComponent<CharacterModel>();
@@ -162,7 +162,7 @@ namespace Rengar
                     {
                         this.hitStopCachedState = base.CreateHitStopCachedState(base.characterMotor, this.animator, "M1.playbackRate");
                         // Hit pause scales with attack speed: 0.1 s at 1.0, 0.05 s at 2.0.
-                        this.hitPauseTimer = 0.1f / this.attackSpeedStat;
+                        this.hitPauseTimer = this.hitPauseDuration / this.attackSpeedStat;
                         this.isInHitPause = true;
                     }
                 }
@@ -183,19 +183,19 @@ namespace Rengar
                 base.characterMotor.velocity = Vector3.zero;
                 this.animator.SetFloat("M1.playbackRate", 0f);
             }
-            if (base.isAuthority && this.stopwatch >= lmao)
+            if (base.isAuthority && this.stopwatch >= chainDelay)
             {
                 // Holding the primary chains into the next hit; after Attack4 it falls back to the
                 // main state instead.
                 if (base.inputBank.skill1.down && this.comboState != ComboState.Attack4)
                 {
-                    Tear Attack = new Tear();
+                    Tear nextAttack = new Tear();
                     // Advances by the enum's integer value, which depends on Attack1 through
                     // Attack4 staying in order.
-                    Attack.comboState = (Tear.ComboState)((int)this.comboState + 1);
-                    this.outer.SetNextState(Attack);
+                    nextAttack.comboState = (Tear.ComboState)((int)this.comboState + 1);
+                    this.outer.SetNextState(nextAttack);
                 }
-                else if (this.stopwatch >= lmao)
+                else if (this.stopwatch >= chainDelay)
                 {
                     this.outer.SetNextStateToMain();
                 }
