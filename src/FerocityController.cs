@@ -13,7 +13,7 @@ namespace Rengar
     internal class FerocityController : MonoBehaviour
     {
         /// <summary>
-        /// Counts up by one per Bola Strike and only resets on stage start or through
+        /// Counts up by one per Savagery or Bola Strike and only resets on stage start or through
         /// ResetFerocity; the HUD lights one segment per whole step, so values above 3 look the
         /// same as 3.
         /// </summary>
@@ -95,7 +95,7 @@ namespace Rengar
         private void Awake()
         {
             Stage.onStageStartGlobal += OnStageChange;
-            Run.onRunStartGlobal += OnGameEnd;
+            Run.onRunStartGlobal += OnRunStart;
             BossGroup.onBossGroupDefeatedServer += BossGroup_onBossGroupDefeatedServer;
 
 
@@ -116,7 +116,7 @@ namespace Rengar
         private void OnDestroy()
         {
             Stage.onStageStartGlobal -= OnStageChange;
-            Run.onRunStartGlobal -= OnGameEnd;
+            Run.onRunStartGlobal -= OnRunStart;
             BossGroup.onBossGroupDefeatedServer -= BossGroup_onBossGroupDefeatedServer;
             On.RoR2.UI.HUD.Awake -= FerocityBar;
             On.RoR2.UI.HUD.Update -= FerocityBarUpdate;
@@ -134,9 +134,9 @@ namespace Rengar
 
 
         /// <summary>
-        /// Despite the name, this runs on run start, which clears trophy ranks for the new run.
+        /// Clears trophy ranks for the new run.
         /// </summary>
-        private void OnGameEnd(Run end)
+        private void OnRunStart(Run run)
         {
             trophyStackValue = 0;
         }
@@ -195,12 +195,12 @@ namespace Rengar
                     // Reassigns static fields, so with more than one Rengar master the earlier
                     // images stay in the HUD but lose their references.
                     bar = new GameObject("RengarFerocityBarImage", typeof(RectTransform));
-                    RectTransform EnergyBer = bar.transform as RectTransform;
+                    RectTransform barRect = bar.transform as RectTransform;
 
-                    EnergyBer.localPosition = Vector2.zero;
-                    EnergyBer.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, Rengar.barSize.Value);
+                    barRect.localPosition = Vector2.zero;
+                    barRect.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, Rengar.barSize.Value);
 
-                    EnergyBer.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, Rengar.barSize.Value);
+                    barRect.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, Rengar.barSize.Value);
 
                     bar.transform.SetParent(HUD.mainContainer.transform);
 
@@ -209,12 +209,12 @@ namespace Rengar
                     bar.GetComponent<Image>().rectTransform.localPosition = Rengar.barPosition.Value;
 
                     hud1 = new GameObject("RengarTrophyBarImage1", typeof(RectTransform));
-                    RectTransform EnergyBer2 = hud1.transform as RectTransform;
+                    RectTransform hud1Rect = hud1.transform as RectTransform;
 
-                    EnergyBer2.localPosition = Vector2.zero;
-                    EnergyBer2.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, Rengar.barSize.Value);
+                    hud1Rect.localPosition = Vector2.zero;
+                    hud1Rect.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, Rengar.barSize.Value);
 
-                    EnergyBer2.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, Rengar.barSize.Value);
+                    hud1Rect.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, Rengar.barSize.Value);
 
                     hud1.transform.SetParent(HUD.mainContainer.transform);
 
@@ -226,12 +226,12 @@ namespace Rengar
 
 
                     hud2 = new GameObject("RengarTrophyBarImage2", typeof(RectTransform));
-                    RectTransform EnergyBer3 = hud2.transform as RectTransform;
+                    RectTransform hud2Rect = hud2.transform as RectTransform;
 
-                    EnergyBer3.localPosition = Vector2.zero;
-                    EnergyBer3.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, Rengar.barSize.Value);
+                    hud2Rect.localPosition = Vector2.zero;
+                    hud2Rect.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, Rengar.barSize.Value);
 
-                    EnergyBer3.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, Rengar.barSize.Value);
+                    hud2Rect.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, Rengar.barSize.Value);
 
                     hud2.transform.SetParent(HUD.mainContainer.transform);
 
@@ -243,12 +243,12 @@ namespace Rengar
 
 
                     hud3 = new GameObject("RengarTrophyBarImage3", typeof(RectTransform));
-                    RectTransform EnergyBer4 = hud3.transform as RectTransform;
+                    RectTransform hud3Rect = hud3.transform as RectTransform;
 
-                    EnergyBer4.localPosition = Vector2.zero;
-                    EnergyBer4.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, Rengar.barSize.Value);
+                    hud3Rect.localPosition = Vector2.zero;
+                    hud3Rect.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, Rengar.barSize.Value);
 
-                    EnergyBer4.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, Rengar.barSize.Value);
+                    hud3Rect.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, Rengar.barSize.Value);
 
                     hud3.transform.SetParent(HUD.mainContainer.transform);
 
@@ -259,12 +259,12 @@ namespace Rengar
                     hud3.GetComponent<Image>().material = hudMat3;
 
                     hud4 = new GameObject("RengarTrophyBarImage4", typeof(RectTransform));
-                    RectTransform EnergyBer5 = hud4.transform as RectTransform;
+                    RectTransform hud4Rect = hud4.transform as RectTransform;
 
-                    EnergyBer5.localPosition = Vector2.zero;
-                    EnergyBer5.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, Rengar.barSize.Value);
+                    hud4Rect.localPosition = Vector2.zero;
+                    hud4Rect.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, Rengar.barSize.Value);
 
-                    EnergyBer5.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, Rengar.barSize.Value);
+                    hud4Rect.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, Rengar.barSize.Value);
 
                     hud4.transform.SetParent(HUD.mainContainer.transform);
 
@@ -278,12 +278,12 @@ namespace Rengar
 
 
                     ferocitybar1 = new GameObject("FerocityBar1", typeof(RectTransform));
-                    RectTransform ferocity1 = ferocitybar1.transform as RectTransform;
+                    RectTransform ferocity1Rect = ferocitybar1.transform as RectTransform;
 
-                    ferocity1.localPosition = Vector2.zero;
-                    ferocity1.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, Rengar.barSize.Value);
+                    ferocity1Rect.localPosition = Vector2.zero;
+                    ferocity1Rect.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, Rengar.barSize.Value);
 
-                    ferocity1.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, Rengar.barSize.Value);
+                    ferocity1Rect.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, Rengar.barSize.Value);
 
                     ferocitybar1.transform.SetParent(HUD.mainContainer.transform);
 
@@ -305,11 +305,11 @@ namespace Rengar
 
 
                     ferocitybar2 = new GameObject("FerocityBar2", typeof(RectTransform));
-                    RectTransform ferocity2 = ferocitybar2.transform as RectTransform;
-                    ferocity2.localPosition = Vector2.zero;
-                    ferocity2.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, Rengar.barSize.Value);
+                    RectTransform ferocity2Rect = ferocitybar2.transform as RectTransform;
+                    ferocity2Rect.localPosition = Vector2.zero;
+                    ferocity2Rect.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, Rengar.barSize.Value);
 
-                    ferocity2.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, Rengar.barSize.Value);
+                    ferocity2Rect.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, Rengar.barSize.Value);
 
                     ferocitybar2.transform.SetParent(HUD.mainContainer.transform);
 
@@ -323,12 +323,12 @@ namespace Rengar
 
 
                     ferocitybar3 = new GameObject("FerocityBar3", typeof(RectTransform));
-                    RectTransform ferocity3 = ferocitybar3.transform as RectTransform;
+                    RectTransform ferocity3Rect = ferocitybar3.transform as RectTransform;
 
-                    ferocity3.localPosition = new Vector2(0, 0);
-                    ferocity3.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, Rengar.barSize.Value);
+                    ferocity3Rect.localPosition = Vector2.zero;
+                    ferocity3Rect.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, Rengar.barSize.Value);
 
-                    ferocity3.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, Rengar.barSize.Value);
+                    ferocity3Rect.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, Rengar.barSize.Value);
 
                     ferocitybar3.transform.SetParent(HUD.mainContainer.transform);
 
