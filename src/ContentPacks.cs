@@ -16,7 +16,7 @@ namespace Rengar
     /// </summary>
     internal class ContentPacks : IContentPackProvider
     {
-        public string identifier => "com.Garterio.Rengar";
+        public string identifier => Rengar.MODUID;
 
         internal ContentPack contentPack = new ContentPack();
 
