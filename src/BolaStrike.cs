@@ -137,13 +137,13 @@ namespace Rengar
                 AkSoundEngine.PostEvent(Rengar.barfull, characterBody.gameObject);
 
                 secondarySkillSlot = skillLocator ? skillLocator.secondary : null;
-                if ((bool)secondarySkillSlot)
+                if (secondarySkillSlot)
                 {
                     secondarySkillSlot.SetSkillOverride(gameObject, secondaryDef, GenericSkill.SkillOverridePriority.Replacement);
                 }
 
                 utilitySkillSlot = skillLocator ? skillLocator.utility : null;
-                if ((bool)utilitySkillSlot)
+                if (utilitySkillSlot)
                 {
                     utilitySkillSlot.SetSkillOverride(gameObject, utilityDef, GenericSkill.SkillOverridePriority.Replacement);
                 }

@@ -85,14 +85,14 @@ namespace Rengar
             base.OnExit();
 
             BolaStrike.secondarySkillSlot = skillLocator ? skillLocator.secondary : null;
-            if ((bool)BolaStrike.secondarySkillSlot)
+            if (BolaStrike.secondarySkillSlot)
             {
                 BolaStrike.secondarySkillSlot.UnsetSkillOverride(gameObject, BolaStrike.secondaryDef, GenericSkill.SkillOverridePriority.Replacement);
                 BolaStrike.secondarySkillSlot.UnsetSkillOverride(gameObject, Savagery.secondaryDef, GenericSkill.SkillOverridePriority.Replacement);
             }
 
             BolaStrike.utilitySkillSlot = skillLocator ? skillLocator.utility : null;
-            if ((bool)BolaStrike.utilitySkillSlot)
+            if (BolaStrike.utilitySkillSlot)
             {
                 BolaStrike.utilitySkillSlot.UnsetSkillOverride(gameObject, BolaStrike.utilityDef, GenericSkill.SkillOverridePriority.Replacement);
                 BolaStrike.utilitySkillSlot.UnsetSkillOverride(gameObject, Savagery.utilityDef, GenericSkill.SkillOverridePriority.Replacement);

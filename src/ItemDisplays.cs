@@ -55,8 +55,7 @@ namespace Rengar
                     // to the cache.
                     if (followerPrefab)
                     {
-                        string name = followerPrefab.name;
-                        string key = name?.ToLower();
+                        string key = followerPrefab.name?.ToLower();
                         if (!itemDisplayPrefabs.ContainsKey(key))
                         {
                             itemDisplayPrefabs[key] = followerPrefab;
