@@ -60,16 +60,16 @@ namespace Rengar
             slashSwingShake.scaleShakeRadiusWithLocalScale = false;
             slashSwingShake.amplitudeTimeDecay = true;
             slashSwingShake.wave = waveRenektonSwing;
-            EffectComponent effectComponentW2 = swingLeft.AddComponent<EffectComponent>();
-            effectComponentW2.applyScale = false;
+            EffectComponent swingLeftEffectComponent = swingLeft.AddComponent<EffectComponent>();
+            swingLeftEffectComponent.applyScale = false;
             // Left as Invalid on purpose; the catalog fills in the real index once the effect is
             // registered, so a fixed value here would be overwritten.
-            effectComponentW2.effectIndex = EffectIndex.Invalid;
-            effectComponentW2.parentToReferencedTransform = true;
-            effectComponentW2.positionAtReferencedTransform = true;
+            swingLeftEffectComponent.effectIndex = EffectIndex.Invalid;
+            swingLeftEffectComponent.parentToReferencedTransform = true;
+            swingLeftEffectComponent.positionAtReferencedTransform = true;
             // Empty name means the effect plays no sound of its own; swing sounds must come from
             // the caller.
-            effectComponentW2.soundName = "";
+            swingLeftEffectComponent.soundName = "";
             // Registration has to come last, after every component is attached, so the registered
             // prefab is complete.
             R2API.EffectAPI.AddEffect(swingLeft);
@@ -85,12 +85,12 @@ namespace Rengar
             slashSwingShake1.scaleShakeRadiusWithLocalScale = false;
             slashSwingShake1.amplitudeTimeDecay = true;
             slashSwingShake1.wave = waveRenektonSwing;
-            EffectComponent effectComponentW21 = swingRight.AddComponent<EffectComponent>();
-            effectComponentW21.applyScale = false;
-            effectComponentW21.effectIndex = EffectIndex.Invalid;
-            effectComponentW21.parentToReferencedTransform = true;
-            effectComponentW21.positionAtReferencedTransform = true;
-            effectComponentW21.soundName = "";
+            EffectComponent swingRightEffectComponent = swingRight.AddComponent<EffectComponent>();
+            swingRightEffectComponent.applyScale = false;
+            swingRightEffectComponent.effectIndex = EffectIndex.Invalid;
+            swingRightEffectComponent.parentToReferencedTransform = true;
+            swingRightEffectComponent.positionAtReferencedTransform = true;
+            swingRightEffectComponent.soundName = "";
             R2API.EffectAPI.AddEffect(swingRight);
 
             swingMiddle = Rengar.MainAssetBundle.LoadAsset<GameObject>("SwingMiddle");
@@ -104,12 +104,12 @@ namespace Rengar
             slashSwingShake2.scaleShakeRadiusWithLocalScale = false;
             slashSwingShake2.amplitudeTimeDecay = true;
             slashSwingShake2.wave = waveRenektonSwing;
-            EffectComponent effectComponentW22 = swingMiddle.AddComponent<EffectComponent>();
-            effectComponentW22.applyScale = false;
-            effectComponentW22.effectIndex = EffectIndex.Invalid;
-            effectComponentW22.parentToReferencedTransform = true;
-            effectComponentW22.positionAtReferencedTransform = true;
-            effectComponentW22.soundName = "";
+            EffectComponent swingMiddleEffectComponent = swingMiddle.AddComponent<EffectComponent>();
+            swingMiddleEffectComponent.applyScale = false;
+            swingMiddleEffectComponent.effectIndex = EffectIndex.Invalid;
+            swingMiddleEffectComponent.parentToReferencedTransform = true;
+            swingMiddleEffectComponent.positionAtReferencedTransform = true;
+            swingMiddleEffectComponent.soundName = "";
             R2API.EffectAPI.AddEffect(swingMiddle);
 
             swingStraight = Rengar.MainAssetBundle.LoadAsset<GameObject>("SwingStraight");
@@ -123,12 +123,12 @@ namespace Rengar
             slashSwingShake3.scaleShakeRadiusWithLocalScale = false;
             slashSwingShake3.amplitudeTimeDecay = true;
             slashSwingShake3.wave = waveRenektonSwing;
-            EffectComponent effectComponentW23 = swingStraight.AddComponent<EffectComponent>();
-            effectComponentW23.applyScale = false;
-            effectComponentW23.effectIndex = EffectIndex.Invalid;
-            effectComponentW23.parentToReferencedTransform = true;
-            effectComponentW23.positionAtReferencedTransform = true;
-            effectComponentW23.soundName = "";
+            EffectComponent swingStraightEffectComponent = swingStraight.AddComponent<EffectComponent>();
+            swingStraightEffectComponent.applyScale = false;
+            swingStraightEffectComponent.effectIndex = EffectIndex.Invalid;
+            swingStraightEffectComponent.parentToReferencedTransform = true;
+            swingStraightEffectComponent.positionAtReferencedTransform = true;
+            swingStraightEffectComponent.soundName = "";
             R2API.EffectAPI.AddEffect(swingStraight);
 
             swingSkill1 = Rengar.MainAssetBundle.LoadAsset<GameObject>("SwingSkill1");
@@ -142,12 +142,12 @@ namespace Rengar
             slashSwingShake4.scaleShakeRadiusWithLocalScale = false;
             slashSwingShake4.amplitudeTimeDecay = true;
             slashSwingShake4.wave = waveRenektonSwing;
-            EffectComponent effectComponentW24 = swingSkill1.AddComponent<EffectComponent>();
-            effectComponentW24.applyScale = false;
-            effectComponentW24.effectIndex = EffectIndex.Invalid;
-            effectComponentW24.parentToReferencedTransform = true;
-            effectComponentW24.positionAtReferencedTransform = true;
-            effectComponentW24.soundName = "";
+            EffectComponent swingSkill1EffectComponent = swingSkill1.AddComponent<EffectComponent>();
+            swingSkill1EffectComponent.applyScale = false;
+            swingSkill1EffectComponent.effectIndex = EffectIndex.Invalid;
+            swingSkill1EffectComponent.parentToReferencedTransform = true;
+            swingSkill1EffectComponent.positionAtReferencedTransform = true;
+            swingSkill1EffectComponent.soundName = "";
             R2API.EffectAPI.AddEffect(swingSkill1);
 
             slingNetCast = Rengar.MainAssetBundle.LoadAsset<GameObject>("Sling");
@@ -223,12 +223,12 @@ namespace Rengar
             stealthRing = Rengar.MainAssetBundle.LoadAsset<GameObject>("StealthRing");
             stealthRing.AddComponent<NetworkIdentity>();
             stealthRing.AddComponent<VFXAttributes>().vfxPriority = VFXAttributes.VFXPriority.Always;
-            EffectComponent stealthRingWardComponent = stealthRing.AddComponent<EffectComponent>();
-            stealthRingWardComponent.applyScale = false;
-            stealthRingWardComponent.effectIndex = EffectIndex.Invalid;
-            stealthRingWardComponent.parentToReferencedTransform = true;
-            stealthRingWardComponent.positionAtReferencedTransform = true;
-            stealthRingWardComponent.soundName = "";
+            EffectComponent stealthRingEffectComponent = stealthRing.AddComponent<EffectComponent>();
+            stealthRingEffectComponent.applyScale = false;
+            stealthRingEffectComponent.effectIndex = EffectIndex.Invalid;
+            stealthRingEffectComponent.parentToReferencedTransform = true;
+            stealthRingEffectComponent.positionAtReferencedTransform = true;
+            stealthRingEffectComponent.soundName = "";
             R2API.EffectAPI.AddEffect(stealthRing);
 
             // Like the stealth ring, the overlay has no DestroyOnTimer and lasts until removed
